@@ -42,7 +42,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
 
         /// <summary>
         /// The target project's local path is pointed at the temporary copy during the run. Every
-        /// early return before line 155 that comes after line 108 must restore it.
+        /// early return after that must restore it.
         /// </summary>
         public static void Migrate(IGitVcsProject targetVcsProject, string targetRepositoryPath, SVNConnectionString connectionString, string originalProjectFile)
         {
@@ -76,6 +76,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             if (!Directory.Exists(targetCopyDotVcsFolderPath))
             {
                 MessageBox.ShowError("Can not locate temporary repository.", "GIT Error");
+                targetVcsProject.SetLocalProj(originalTargetLocalProj);
                 return;
             }
 
@@ -108,10 +109,11 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             DXP.Utils.PercentFinish();
             DXP.Utils.PercentBeginUndeterminedOperation("Finishing...");
 
-            // When this fails, the local path stays on the temporary copy and the folder is kept.
+            // When this fails, the temporary folder is kept.
             if (!DoFinalCommitProjectFile(targetVcsProject, originalProjectFile, targetTmpWorkingCopyPath))
             {
                 DXP.Utils.PercentEndUndeterminedOperation();
+                targetVcsProject.SetLocalProj(originalTargetLocalProj);
                 return;
             }
 
@@ -468,7 +470,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
         /// <summary>
         /// Returns a folder only when the current folder, or a folder around it, was deleted or was
         /// the source of a copy in this revision. The result is the first entry copied from such a
-        /// path.
+        /// path, other than the current folder itself.
         /// </summary>
         private static ChangePath GetNextFolder(List<ChangePath> changeFolders, string currentSubfolder)
         {
@@ -483,7 +485,8 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             }
 
             return changeFolders.FirstOrDefault(f => f.CopyFromPath != null &&
-                                                     IsAnyStartsWith(currentSubfolder, f.CopyFromPath));
+                                                     IsAnyStartsWith(currentSubfolder, f.CopyFromPath) &&
+                                                     !f.Path.Equals(currentSubfolder, StringComparison.OrdinalIgnoreCase));
         }
 
         private static List<ChangePath> GetDeletedFolders(List<ChangePath> changeFolders, string currentSubfolderSlashed)
