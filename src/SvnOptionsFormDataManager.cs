@@ -30,10 +30,14 @@ namespace Melnotro.Vcs.SVN.Unicode
         protected override void LoadSettingsFromFilesImpl(IStrings settingsFiles, string documentsInstallPath)
         {
             // Matches by file name only and ignores case, so the file is found wherever the
-            // exported set places it; if it is absent this is null.
+            // exported set places it; if it is absent this is null and nothing is imported.
             string preferencesFilePath = Enumerable.Range(0, settingsFiles.GetCount())
                                                 .Select(settingsFiles.GetItem)
                                                 .FirstOrDefault(s => string.Equals(Path.GetFileName(s), PreferencesFileName, StringComparison.OrdinalIgnoreCase));
+            if (preferencesFilePath == null)
+            {
+                return;
+            }
 
             var reader = IClientHelper.GetOptionsManager(GlobalVars.Client).GetOptionsReader_FromIniFile(preferencesFilePath);
             // "1.9" is used when the value is missing, which matches the default in the options

@@ -64,8 +64,10 @@ namespace Melnotro.Vcs.SVN.Unicode.Tests
             Write("sub/b.txt", "b1");
             Write("c.txt", "c1");
             Svn("add wc/sub wc/c.txt", "alice");
+            Svn("mkdir wc/docs", "alice");
             Svn("commit -m add wc", "alice");
             Write("sub/a.txt", "a2");
+            Svn("move wc/docs wc/doc", "bob");
             Svn("commit -m modify wc", "bob");
             Svn("move wc/sub/b.txt wc/sub/d.txt", "bob");
             Svn("commit -m rename wc", "bob");
@@ -86,6 +88,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Tests
             var history = Run(gitRepository, "git", "log --reverse --format=%an|%at|%s").Trim().Split('\n');
             Assert.Equal(expected.Concat(new[] { "Project was moved to the native VCS repository (Versioned Storage)." }),
                          history.Select((line, index) => index < 5 ? line : line.Split('|')[2]));
+            Assert.Equal("c.txt\nsub/a.txt\nsub/d.txt\n", Run(gitRepository, "git", "ls-tree -r --name-only HEAD~3"));
             Assert.Equal("Board.PrjPcb\nsub/a.txt\nsub/d.txt\n", Run(gitRepository, "git", "ls-tree -r --name-only HEAD"));
             Assert.Equal("a2", Run(gitRepository, "git", "show HEAD:sub/a.txt"));
             Assert.Equal("d2", Run(gitRepository, "git", "show HEAD:sub/d.txt"));

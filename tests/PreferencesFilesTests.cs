@@ -25,7 +25,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Tests
         }
 
         [Fact]
-        public void ImportFindsTheFileByNameInAnyCaseAndSets19WithoutIt()
+        public void ImportFindsTheFileByNameInAnyCaseAndChangesNothingWithoutIt()
         {
             var other = Path.Combine(Folder, "other.ini");
             var exported = Path.Combine(Folder, "dataManagement_versionControl_svn.INI");
@@ -42,7 +42,8 @@ namespace Melnotro.Vcs.SVN.Unicode.Tests
             var withoutIt = new Strings();
             withoutIt.Add(other);
             dataManager.LoadSettingsFromFiles(withoutIt, Folder);
-            Assert.Equal("1.9", ReadLiveSvnVersion());
+            Assert.Equal("1.8", SVNPreferences.GetInstance().SvnVersion);
+            Assert.Equal("1.8", ReadLiveSvnVersion());
         }
 
         [Fact]

@@ -168,8 +168,9 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
         }
 
         /// <summary>
-        /// Walks revisions newest to oldest. In each one, it follows Add-with-copy entries from the
-        /// current path back to their copy source until no further source is found.
+        /// Walks revisions newest to oldest. In each one, it follows Add-with-copy entries of the
+        /// current path, or of a folder above it, back to their copy source until no further source
+        /// is found. A copied subfolder is not the project.
         /// </summary>
         private static string GetInitialSubfolder(ICollection<LogItemEx> logItemsEx, string currentSubfolder)
         {
@@ -194,7 +195,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
         private static ChangePath GetSourcePath(List<ChangePath> changePathes, string currentPath)
         {
             return changePathes.FirstOrDefault(p => p.Action == ChangeAction.Add &&
-                                                        IsAnyStartsWith(currentPath, p.Path) &&
+                                                        currentPath.StartsWith(p.Path, StringComparison.OrdinalIgnoreCase) &&
                                                         !string.IsNullOrEmpty(p.CopyFromPath));
         }
 
@@ -355,9 +356,10 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
                                 return false;
                             }
 
-                            // The old path is committed as well so that Git records the removal
-                            // side of the rename.
+                            // Both paths are committed, so that Git records the removal and the
+                            // new file of the rename.
                             vcsFileNamesForCommit.Add(sourceTempFile);
+                            vcsFileNamesForCommit.Add(targetTempFile);
                         }
                     }
 
@@ -469,8 +471,9 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
 
         /// <summary>
         /// Returns a folder only when the current folder, or a folder around it, was deleted or was
-        /// the source of a copy in this revision. The result is the first entry copied from such a
-        /// path, other than the current folder itself.
+        /// the source of a copy in this revision. The result is the first entry copied from the
+        /// current folder or a folder above it, other than the current folder itself: a copied
+        /// subfolder does not move the project.
         /// </summary>
         private static ChangePath GetNextFolder(List<ChangePath> changeFolders, string currentSubfolder)
         {
@@ -485,7 +488,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             }
 
             return changeFolders.FirstOrDefault(f => f.CopyFromPath != null &&
-                                                     IsAnyStartsWith(currentSubfolder, f.CopyFromPath) &&
+                                                     currentSubfolder.StartsWith(f.CopyFromPath, StringComparison.OrdinalIgnoreCase) &&
                                                      !f.Path.Equals(currentSubfolder, StringComparison.OrdinalIgnoreCase));
         }
 
@@ -496,7 +499,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
 
             return folders.Where(f => f.Action == ChangeAction.Delete &&
                                       !folders.Any(p => p.CopyFromPath != null &&
-                                                        p.CopyFromPath.Equals(p.Path, StringComparison.OrdinalIgnoreCase)))
+                                                        p.CopyFromPath.Equals(f.Path, StringComparison.OrdinalIgnoreCase)))
                           .ToList();
         }
 

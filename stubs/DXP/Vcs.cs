@@ -43,8 +43,8 @@ namespace DXP
 
     /// <summary>
     /// The host's design vault is not rebuilt: DesignVault is null and CheckoutProject clones the
-    /// repository path, a Git URL or folder. A commit commits what the project staged, with the
-    /// given files added.
+    /// repository path, a Git URL or folder. A commit commits the given files only: their contents
+    /// on disk, or their removal.
     /// </summary>
     public class GitVcsProject : IGitVcsProject
     {
@@ -105,13 +105,16 @@ namespace DXP
             {
                 return ToCode(error);
             }
+            // git refuses a path that is neither on disk nor in HEAD, such as a rename's source
+            // that was never committed.
+            var paths = ToList(fileNames).Where(file => File.Exists(file) || Git(null, "cat-file", "-e", "HEAD:./" + file.Substring(localProj.Length).TrimStart('/')) == string.Empty);
             var seconds = (long)(new DateTime(ticks, DateTimeKind.Utc) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
             var identity = new Dictionary<string, string>
             {
                 { "GIT_AUTHOR_NAME", author }, { "GIT_AUTHOR_EMAIL", string.Empty }, { "GIT_AUTHOR_DATE", seconds + " +0000" },
                 { "GIT_COMMITTER_NAME", author }, { "GIT_COMMITTER_EMAIL", string.Empty }, { "GIT_COMMITTER_DATE", seconds + " +0000" }
             };
-            return ToCode(Git(identity, "commit", "-q", "--allow-empty", "--allow-empty-message", "-m", message ?? string.Empty));
+            return ToCode(Git(identity, new[] { "commit", "-q", "--allow-empty", "--allow-empty-message", "--only", "-m", message ?? string.Empty, "--" }.Concat(paths).ToArray()));
         }
 
         public int Push()
