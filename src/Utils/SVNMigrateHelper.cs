@@ -23,9 +23,9 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
         public static List<string> GetFilesInRepositoryFolder(string repositoryFolder, string reservedFolder)
         {
             var resultFiles = new List<string>();
-            foreach (var directory in Directory.GetFiles(repositoryFolder, "*", SearchOption.TopDirectoryOnly))
+            foreach (var file in Directory.GetFiles(repositoryFolder, "*", SearchOption.TopDirectoryOnly))
             {
-                resultFiles.Add(directory);
+                resultFiles.Add(file);
             }
 
             foreach (var directory in Directory.GetDirectories(repositoryFolder, "*", SearchOption.TopDirectoryOnly)
@@ -55,7 +55,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             // A GUID-named root under the temp folder keeps concurrent or left-over runs apart.
             // The whole root is removed only after a successful push.
             var targetTmpLocalRootWorkingCopyPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            var targetTmpWorkingCopyPath = Path.Combine(targetTmpLocalRootWorkingCopyPath, "tagret");
+            var targetTmpWorkingCopyPath = Path.Combine(targetTmpLocalRootWorkingCopyPath, "target");
             RecreateFolder(targetTmpWorkingCopyPath);
 
             var originalTargetLocalProj = targetVcsProject.GetLocalProj();
@@ -81,9 +81,9 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             }
 
             var targetUrl = connectionString.ExportTo_URL(string.Empty); //ie: http://server/repository/some/folder
-            var originalSharpUrl = GetRepositoryRoot(connectionString, targetUrl).AbsoluteUri.TrimEnd('/');
+            var repositoryRootUrl = GetRepositoryRoot(connectionString, targetUrl).AbsoluteUri.TrimEnd('/');
 
-            var currentSubfolder = Regex.Replace(targetUrl, Regex.Escape(originalSharpUrl), string.Empty, RegexOptions.IgnoreCase);
+            var currentSubfolder = Regex.Replace(targetUrl, Regex.Escape(repositoryRootUrl), string.Empty, RegexOptions.IgnoreCase);
             // The project may have lived elsewhere in early revisions. Walk back through copies to
             // the oldest path so the earliest revisions match.
             currentSubfolder = GetInitialSubfolder(logItems, currentSubfolder);
@@ -97,7 +97,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             {
                 // The subfolder is passed in and taken back each time, because a revision that
                 // moves the project folder changes the path used for every later revision.
-                if (!ProcessLogItem(targetVcsProject, connectionString, logItem, targetTmpWorkingCopyPath, originalSharpUrl, currentSubfolder, out currentSubfolder))
+                if (!ProcessLogItem(targetVcsProject, connectionString, logItem, targetTmpWorkingCopyPath, repositoryRootUrl, currentSubfolder, out currentSubfolder))
                 {
                     DXP.Utils.PercentFinish();
                     targetVcsProject.SetLocalProj(originalTargetLocalProj);
@@ -402,10 +402,10 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             // Folders deleted under the starting folder have their remaining files deleted. Files
             // already in this commit are skipped so none is listed twice.
             var deletedFolders = GetDeletedFolders(logItem.ChangeFolders, folderSlashed);
-            var vcsFileNamesForDeleteB = new VcsFileNames();
-            foreach (var changeFolderDirty in deletedFolders)
+            var vcsFileNamesForFolderDelete = new VcsFileNames();
+            foreach (var deletedChangeFolder in deletedFolders)
             {
-                string deletedFolder = Path.Combine(targetTmpWorkingCopyPath, changeFolderDirty.Path.Substring(folderSlashed.Length));
+                string deletedFolder = Path.Combine(targetTmpWorkingCopyPath, deletedChangeFolder.Path.Substring(folderSlashed.Length));
                 if (!EnsurePathInWorkingCopy(targetTmpWorkingCopyPath, deletedFolder))
                 {
                     return false;
@@ -417,7 +417,7 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
                     {
                         if (vcsFileNamesForCommit.IndexOf(file) < 0)
                         {
-                            vcsFileNamesForDeleteB.Add(file);
+                            vcsFileNamesForFolderDelete.Add(file);
                             vcsFileNamesForCommit.Add(file);
                         }
                     }
@@ -425,9 +425,9 @@ namespace Melnotro.Vcs.SVN.Unicode.Utils
             }
 
             // delete files
-            if (vcsFileNamesForDeleteB.GetCount() > 0)
+            if (vcsFileNamesForFolderDelete.GetCount() > 0)
             {
-                if (!DeleteFiles(targetVcsProject, vcsFileNamesForDeleteB))
+                if (!DeleteFiles(targetVcsProject, vcsFileNamesForFolderDelete))
                 {
                     return false;
                 }
